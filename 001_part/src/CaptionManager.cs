@@ -20,6 +20,8 @@ public class CaptionManager : MonoBehaviour {
     public GameObject[] imageTips;
 
     public static void HideCaptions() {
+        disappearTime = 0;
+        tipDisappearTime = 0;
     }
 
     /// <summary>

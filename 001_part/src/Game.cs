@@ -214,6 +214,8 @@ public class Game : MonoBehaviour {
         } else {
             fuel = 3;
         }
+        fuelScreen.SetActive(false);
+        controls.SetActive(true);
         // Assumes ads were loaded, which happens only after a network connection is detected.
         if(interstitial.IsLoaded()) {
             interstitial.Show();
@@ -257,6 +259,13 @@ public class Game : MonoBehaviour {
         // Without ads fuel stays full.
         if(noAds) {
             fuel = 3;
+        }
+
+        // The gauge shows fuel out of 3; empty fuel opens the fuel screen in place of the controls.
+        fuelBar.fillAmount = fuel / 3;
+        if(fuel == 0) {
+            fuelScreen.SetActive(true);
+            controls.SetActive(false);
         }
 
         sin = Mathf.Sin(Time.time * 3);
@@ -378,6 +387,8 @@ public class Game : MonoBehaviour {
             Destroy(PlayerController.instance.gameObject);
 
             Instantiate(carObjects[index], position + Vector3.up, rotation);
+        } else {
+            StartCoroutine(ShowUnlockRequirement(upgrades[index].starsRequired.ToString()));
         }
     }
 

@@ -176,17 +176,8 @@ public class ObjectPool {
 		
 		if(search)
 		{	
-			System.Collections.Generic.List<GameObject> tmpList = new System.Collections.Generic.List<GameObject>(activeObjects);
-			tmpList.RemoveAt(index);	
-
-			System.Collections.Generic.List<GameObject> tmpListInactive = new System.Collections.Generic.List<GameObject>(inactiveObjects);
-			tmpListInactive.Add(activeObjects[index]);
-			
-			activeObjects[index].SetActive(false);
-			activeObjects[index].transform.parent = transformParent;
-			
-			activeObjects = tmpList.ToArray();
-			inactiveObjects = tmpListInactive.ToArray();
+			// Kill keeps both arrays packed and at their full length.
+			Kill(obj);
 		}
 	}
 	

@@ -1,0 +1,5 @@
+public enum CaptionPosition {
+	Center,
+	CenterTop,
+	CenterBottom
+}

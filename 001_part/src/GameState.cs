@@ -1,0 +1,9 @@
+public enum GameState {
+	Loading,
+	Menu,
+	Action,
+	Pause,
+	Dialog,
+	HighScore,
+	LevelEnd
+}

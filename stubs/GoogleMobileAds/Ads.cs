@@ -1,0 +1,87 @@
+// Stand-in for the AdMob plug-in (GoogleMobileAds.Api): no ads are served, it prints what a device would show.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api {
+	public class AdRequest {
+		public List<string> TestDevices { get; private set; }
+		AdRequest(List<string> ids) { TestDevices = ids; }
+		public class Builder {
+			readonly List<string> ids = new List<string>();
+			public Builder AddTestDevice(string id) { ids.Add(id); return this; }
+			public AdRequest Build() { return new AdRequest(new List<string>(ids)); }
+		}
+	}
+
+	public class AdSize {
+		public static readonly AdSize Banner = new AdSize("Banner");
+		public static readonly AdSize MediumRectangle = new AdSize("MediumRectangle");
+		public string Name { get; private set; }
+		AdSize(string name) { Name = name; }
+		public override string ToString() { return Name; }
+	}
+
+	public enum AdPosition { Top, TopLeft }
+
+	public class Reward : EventArgs {
+		public string Type { get; set; }
+		public double Amount { get; set; }
+	}
+
+	static class Ads {
+		public static void Log(string s) { Console.WriteLine("[ads] " + s); }
+		// True if a load succeeds (device online); prints loaded / failed.
+		public static bool Load(string kind) {
+			bool ok = Application.internetReachability != NetworkReachability.NotReachable;
+			Log(kind + (ok ? " loaded" : " failed to load: no network"));
+			return ok;
+		}
+	}
+
+	public class BannerView {
+		readonly string kind;
+		public string AdUnitId { get; private set; }
+		public AdSize Size { get; private set; }
+		public AdPosition Position { get; private set; }
+		public bool visible { get; private set; }
+		public BannerView(string adUnitId, AdSize size, AdPosition position) {
+			AdUnitId = adUnitId; Size = size; Position = position; kind = "banner (" + size.Name + ")";
+		}
+		public void LoadAd(AdRequest request) { if (Ads.Load(kind)) Show(); }
+		public void Show() { visible = true; Ads.Log(kind + " shown"); }
+		public void Hide() { visible = false; Ads.Log(kind + " hidden"); }
+		public void Destroy() { visible = false; Ads.Log(kind + " destroyed"); }
+	}
+
+	public class InterstitialAd {
+		bool loaded;
+		public string AdUnitId { get; private set; }
+		public InterstitialAd(string adUnitId) { AdUnitId = adUnitId; }
+		public void LoadAd(AdRequest request) { loaded = Ads.Load("interstitial"); }
+		public bool IsLoaded() { return loaded; }
+		public void Show() { if (!loaded) return; loaded = false; Ads.Log("interstitial shown"); }
+		public void Destroy() { loaded = false; Ads.Log("interstitial destroyed"); }
+	}
+
+	public class RewardBasedVideoAd {
+		static RewardBasedVideoAd instance;
+		public static RewardBasedVideoAd Instance { get { return instance ?? (instance = new RewardBasedVideoAd()); } }
+		public static void Reset() { instance = new RewardBasedVideoAd(); }
+		bool loaded;
+		public event EventHandler<Reward> OnAdRewarded;
+		public event EventHandler<EventArgs> OnAdClosed;
+		RewardBasedVideoAd() { }
+		public void LoadAd(AdRequest request, string adUnitId) { loaded = Ads.Load("video"); }
+		public bool IsLoaded() { return loaded; }
+		public void Show() {
+			if (!loaded) return;
+			loaded = false;
+			Ads.Log("video shown");
+			Reward r = new Reward { Type = "star", Amount = 1 };
+			Ads.Log(FormattableString.Invariant($"video reward {r.Amount} {r.Type}"));
+			if (OnAdRewarded != null) OnAdRewarded(this, r);
+			if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
+		}
+	}
+}
