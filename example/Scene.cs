@@ -150,13 +150,14 @@ public static class Scene {
 		game.carObjects[2].GetComponent<HoverController>().topSpeed = 50;
 		game.upgrades = new[] { new Upgrade { starsRequired = 0 }, new Upgrade { starsRequired = 5 }, new Upgrade { starsRequired = 10 } };
 
-		GameObject stars = Obj("Stars", null);
+		GameObject stars = Obj("Star Road", null);
 		for (int i = 0; i < StarCount; i++) {
 			GameObject star = Obj("Star", stars.transform, 0, 1, 10 + i * 5);
 			Box(star, 2, 2, 2, true);
 			Add<Renderer>(star);
 			var collectable = Add<Collectable>(star);
 			collectable.collectParticles = Add<ParticleSystem>(star);
+			collectable.collectParticles.duration = 0.5f;
 			collectable.sound = Sound(star, "pickup");
 			collectable.marker = Obj("Marker", star.transform, 0, 2, 0).transform;
 			collectable.lod = Add<Renderer>(Obj("Lod", star.transform));
