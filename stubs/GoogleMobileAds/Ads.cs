@@ -1,25 +1,20 @@
 // Stand-in for the AdMob plug-in (GoogleMobileAds.Api): no ads are served, it prints what a device would show.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api {
 	public class AdRequest {
-		public List<string> TestDevices { get; private set; }
-		AdRequest(List<string> ids) { TestDevices = ids; }
 		public class Builder {
-			readonly List<string> ids = new List<string>();
-			public Builder AddTestDevice(string id) { ids.Add(id); return this; }
-			public AdRequest Build() { return new AdRequest(new List<string>(ids)); }
+			public Builder AddTestDevice(string id) { return this; }
+			public AdRequest Build() { return new AdRequest(); }
 		}
 	}
 
 	public class AdSize {
 		public static readonly AdSize Banner = new AdSize("Banner");
 		public static readonly AdSize MediumRectangle = new AdSize("MediumRectangle");
-		public string Name { get; private set; }
-		AdSize(string name) { Name = name; }
-		public override string ToString() { return Name; }
+		internal readonly string name;
+		AdSize(string name) { this.name = name; }
 	}
 
 	public enum AdPosition { Top, TopLeft }
@@ -41,13 +36,8 @@ namespace GoogleMobileAds.Api {
 
 	public class BannerView {
 		readonly string kind;
-		public string AdUnitId { get; private set; }
-		public AdSize Size { get; private set; }
-		public AdPosition Position { get; private set; }
 		public bool visible { get; private set; }
-		public BannerView(string adUnitId, AdSize size, AdPosition position) {
-			AdUnitId = adUnitId; Size = size; Position = position; kind = "banner (" + size.Name + ")";
-		}
+		public BannerView(string adUnitId, AdSize size, AdPosition position) { kind = "banner (" + size.name + ")"; }
 		public void LoadAd(AdRequest request) { if (Ads.Load(kind)) Show(); }
 		public void Show() { visible = true; Ads.Log(kind + " shown"); }
 		public void Hide() { visible = false; Ads.Log(kind + " hidden"); }
@@ -56,8 +46,7 @@ namespace GoogleMobileAds.Api {
 
 	public class InterstitialAd {
 		bool loaded;
-		public string AdUnitId { get; private set; }
-		public InterstitialAd(string adUnitId) { AdUnitId = adUnitId; }
+		public InterstitialAd(string adUnitId) { }
 		public void LoadAd(AdRequest request) { loaded = Ads.Load("interstitial"); }
 		public bool IsLoaded() { return loaded; }
 		public void Show() { if (!loaded) return; loaded = false; Ads.Log("interstitial shown"); }

@@ -92,7 +92,6 @@ namespace UnityEngine {
 			N.Matrix4x4.CreateTranslation(pos.x, pos.y, pos.z) };
 		public Matrix4x4 inverse { get { N.Matrix4x4.Invert(m, out N.Matrix4x4 i); return new Matrix4x4 { m = i }; } }
 		public Vector3 MultiplyVector(Vector3 v) => V(N.Vector3.TransformNormal(new N.Vector3(v.x, v.y, v.z), m));
-		public Vector3 MultiplyPoint3x4(Vector3 v) => V(N.Vector3.Transform(new N.Vector3(v.x, v.y, v.z), m));
 		static Vector3 V(N.Vector3 r) => new Vector3(r.X, r.Y, r.Z);
 	}
 }
