@@ -29,8 +29,7 @@ namespace UnityEngine {
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Copy(original); }
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
-			Object copy = Engine.Copy(original, position, rotation);
-			return (T)copy;
+			return (T)Engine.Copy(original, position, rotation);
 		}
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj); }
