@@ -68,7 +68,6 @@ namespace UnityEngine {
 		/// <summary>
 		/// Applied at the next physics step.
 		/// </summary>
-		public void AddForce(Vector3 f) { force += f; }
 		public void AddRelativeForce(Vector3 f) { force += transform.TransformDirection(f); }
 	}
 
