@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics (Physics, Rigidbody, Collider, BoxCollider, Collision): colliders are
-// world-aligned boxes, bodies move by their velocity, and there is no collision response.
+// world-aligned boxes, bodies move by their velocity, and a body is pushed out of the solid colliders
+// that have no Rigidbody; bodies against bodies pass.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -77,8 +78,9 @@ namespace UnityEngine {
 		static HashSet<long> touching = new HashSet<long>();
 
 		/// <summary>
-		/// Moves the bodies, then sends OnTriggerEnter or OnCollisionEnter for each pair of colliders
-		/// that began to overlap. A moving body's box covers its whole path in the step.
+		/// Moves the bodies, pushes them out of the solid colliders that have no Rigidbody, then sends
+		/// OnTriggerEnter or OnCollisionEnter for each pair of colliders that began to overlap. A moving
+		/// body's box covers its whole path in the step.
 		/// </summary>
 		internal static void Simulate(float dt) {
 			var colliders = new List<Collider>();
@@ -121,6 +123,7 @@ namespace UnityEngine {
 					long key = a.id < b.id ? ((long)a.id << 32) | (uint)b.id : ((long)b.id << 32) | (uint)a.id;
 					now.Add(key);
 					if (!touching.Contains(key)) begun.Add((a, b, boxes[i], boxes[j]));
+					if (bodies[j] == null && !bodies[i].isKinematic && !a.isTrigger && !b.isTrigger) Push(bodies[i], a, b, boxes[i]);
 				}
 			}
 			touching = now;
@@ -149,6 +152,18 @@ namespace UnityEngine {
 			else normal = new Vector3(0, 0, Mathf.Sign(away.z));
 			var contact = new ContactPoint { point = (min + max) / 2, normal = normal, thisCollider = self, otherCollider = other };
 			return new Collision { contacts = new[] { contact } };
+		}
+
+		/// <summary>
+		/// Pushes the body out of a solid collider along the contact normal, taken from the box of its
+		/// path, and takes away the part of its velocity that goes into the collider.
+		/// </summary>
+		static void Push(Rigidbody body, Collider self, Collider other, Bounds path) {
+			Bounds a = self.bounds, b = other.bounds;
+			if (!a.Intersects(b)) return;
+			Vector3 normal = Contact(self, other, path, b).contacts[0].normal;
+			body.transform.position += normal * (Vector3.Dot(normal, b.center - a.center) + Vector3.Dot(Vector3.Scale(normal, normal), a.extents + b.extents));
+			body.velocity -= normal * Mathf.Min(0, Vector3.Dot(body.velocity, normal));
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction) {
