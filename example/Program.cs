@@ -51,6 +51,10 @@ public static class Host {
 			case "tilt":
 				Input.acceleration = new Vector3(float.Parse(w[1], en), float.Parse(w[2], en), float.Parse(w[3], en));
 				return "";
+			case "touch":
+				Inputs.touchSteer = new Vector2(float.Parse(w[1], en), float.Parse(w[2], en));
+				Inputs.touchThrottle = float.Parse(w[3], en);
+				return "";
 			case "net":
 				Application.internetReachability = w[1] == "on" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 				ConnectionMGR.check();

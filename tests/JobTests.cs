@@ -85,6 +85,20 @@ public class JobTests {
 	}
 
 	[Fact]
+	public void Driving_TouchControlsDriveTurnAndLetGoOfTheCar() {
+		Scene.Start();
+		Host.Run("touch 0 0 1");
+		Wait(2);
+		Assert.True(Car.position.z > 10);
+		Host.Run("touch 0.5 0 1");
+		Wait(1);
+		Assert.True(Car.position.x > 1);
+		Host.Run("touch 0 0 0");
+		Wait(3);
+		Assert.True(Car.GetComponent<Rigidbody>().velocity.magnitude < 1);
+	}
+
+	[Fact]
 	public void Flight_ButtonSwitchesControlsAndTheCarAndPoliceFly() {
 		Scene.Start();
 		Wait(0.1f);
