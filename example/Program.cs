@@ -112,12 +112,14 @@ public static class Host {
 		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>()) {
 			var body = go.GetComponent<Rigidbody>();
 			var hp = go.GetComponent<Health>();
+			var npc = go.GetComponent<HoverNPC>();
 			if (body == null || hp == null) continue;
-			bool dead = go.GetComponent<HoverNPC>() != null ? go.GetComponent<HoverNPC>().isDead : hp.current == 0;
-			s.AppendFormat(en, "{0} {1} at {2}, speed {3:0.0}, health {4}{5}\n", go.GetComponent<HoverNPC>() != null ? "police" : "car",
+			bool dead = npc != null ? npc.isDead : hp.current == 0;
+			s.AppendFormat(en, "{0} {1} at {2}, speed {3:0.0}, health {4}{5}\n", npc != null ? "police" : "car",
 				go.name, go.transform.position, body.velocity.magnitude, hp.current, dead ? ", dead" : "");
 		}
-		Arrow arrow = UnityEngine.Object.FindObjectsOfType<Arrow>().Length > 0 ? UnityEngine.Object.FindObjectsOfType<Arrow>()[0] : null;
+		Arrow[] arrows = UnityEngine.Object.FindObjectsOfType<Arrow>();
+		Arrow arrow = arrows.Length > 0 ? arrows[0] : null;
 		if (arrow != null)
 			s.AppendFormat(en, "arrow heading {0:0}, colour {1}, checkpoint {2}\n", arrow.transform.eulerAngles.y,
 				arrow.GetComponent<Renderer>().material.color, Checkpoint.current != null ? Checkpoint.current.name : "none");

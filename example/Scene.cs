@@ -222,9 +222,7 @@ public static class Scene {
 
 		GameObject tutorial = Prefab(Obj("Tutorial", null));
 		Label("Tutorial Text", tutorial.transform, "Drive into the stars; police chase you.");
-		MenuButton close = Add<MenuButton>(Tap("Close", tutorial.transform, null).gameObject);
-		close.destroyRoot = true;
-		close.GetComponent<Button>().onClick.AddListener(close.Click);
+		MenuButton(Tap("Close", tutorial.transform, null)).destroyRoot = true;
 		game.tutorialobj = tutorial;
 		return game;
 	}

@@ -136,10 +136,9 @@ public class RuleTests {
 		Assert.Equal(100, CarHealth.current);
 		Wait(3);
 		Assert.True(CarHealth.current < 100);
-		float health = CarHealth.current;
 		Game.fuel = 0;
 		Wait(0.2f);
-		health = CarHealth.current;
+		float health = CarHealth.current;
 		Wait(3);
 		Assert.Equal(health, CarHealth.current);
 	}
