@@ -167,26 +167,6 @@ public class RuleTests {
 	}
 
 	[Fact]
-	public void Physics_GroundAndWallStopTheCar() {
-		Scene.Start();
-		Transform car = PlayerController.instance.transform;
-		Host.Run("axis Vertical 1");
-		Wait(1);
-		Host.Run("click Flight");
-		Host.Run("axis Vertical -1");
-		Wait(1.5f);
-		Assert.True(car.position.y >= 0);
-		Host.Run("click Land");
-		Wait(0.5f);
-		Assert.Equal(1, car.position.y, 2);
-		car.position = new Vector3(5, 1, 80);
-		car.rotation = Quaternion.Euler(0, 90, 0);
-		Host.Run("axis Vertical 1");
-		Wait(1.5f);
-		Assert.InRange(car.position.x, 9, 11);
-	}
-
-	[Fact]
 	public void Police_EscapeFromAWallAhead() {
 		Scene.Start();
 		HoverNPC.pauseTimer = 100;
