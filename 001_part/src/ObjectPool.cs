@@ -161,24 +161,8 @@ public class ObjectPool {
 	/// </summary>
 	public void Destroy(GameObject obj)
 	{
-		bool search = false;
-		int index = -1;
-		for(int i = 0; i < activeObjects.Length; i++)
-		{
-			if(obj == activeObjects[i])
-			{
-				search = true;
-				index = i;
-				break;
-			}
-		}
-		
-		
-		if(search)
-		{	
-			// Kill keeps both arrays packed and at their full length.
-			Kill(obj);
-		}
+		// Kill keeps both arrays packed and at their full length.
+		Kill(obj);
 	}
 	
 	/// <summary>
