@@ -135,6 +135,8 @@ public class JobTests {
 		Wait(0.1f);
 		Assert.Equal(Collectable.GetCollected(), 200 - Find("Star Road").GetComponentsInChildren<Collectable>().Length);
 		Assert.True(Collectable.GetCollected() >= 2);
+		Game.SaveGame();
+		Assert.Equal(200, PlayerPrefs.GetString("Collected").Split(',').Length);
 	}
 
 	[Fact]

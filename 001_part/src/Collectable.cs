@@ -62,7 +62,7 @@ public class Collectable : MonoBehaviour {
 
 		// Grows the list by one so this star's index always exists, even on first run with no
 		// save.
-		if (thisId >= collected.Length - 1) {
+		if (thisId >= collected.Length) {
 			int[] s = new int[collected.Length + 1];
 
 			collected.CopyTo(s, 0);
