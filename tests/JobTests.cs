@@ -196,6 +196,13 @@ public class JobTests {
 		Assert.Null(Find("Fuel Screen"));
 		Assert.NotNull(Find("Controls"));
 		Assert.True(Game.interstitial.IsLoaded());
+		Scene.Start();
+		Host.Run("net off");
+		Wait(0.1f);
+		Game.Instance.Refuel();
+		Host.Run("net on");
+		Wait(0.1f);
+		Assert.True(Game.interstitial.IsLoaded());
 	}
 
 	[Fact]

@@ -104,12 +104,11 @@ public class Game : MonoBehaviour {
         } else {
             request = new AdRequest.Builder().Build();
         }
-        // The interstitial object is created once and reloaded afterwards.
-        if(interstitial == null) {
-            interstitial = new InterstitialAd(ADMOB_INTERSTITIAL);
-        } else {
+        // A destroyed interstitial can't load again, so a new one replaces any existing one.
+        if(interstitial != null) {
             interstitial.Destroy();
         }
+        interstitial = new InterstitialAd(ADMOB_INTERSTITIAL);
 
         interstitial.LoadAd(request);
     }
@@ -216,14 +215,16 @@ public class Game : MonoBehaviour {
         }
         fuelScreen.SetActive(false);
         controls.SetActive(true);
-        // Assumes ads were loaded, which happens only after a network connection is detected.
-        if(interstitial.IsLoaded()) {
+        // The ads exist only once a network connection has been detected.
+        if(interstitial != null && interstitial.IsLoaded()) {
             interstitial.Show();
         }
-        fuelBanner.Destroy();
+        if(fuelBanner != null)
+            fuelBanner.Destroy();
         LoadInterstitial();
         LoadFuelBanner();
-        banner.Show();
+        if(banner != null)
+            banner.Show();
     }
 
     void Initialize() {
@@ -393,6 +394,8 @@ public class Game : MonoBehaviour {
     }
 
     public void ShowBanner(bool flag) {
+        if(banner == null)
+            return;
         if(flag)
             banner.Show();
         else
@@ -400,6 +403,8 @@ public class Game : MonoBehaviour {
     }
 
     public void ShowFuelBanner(bool flag) {
+        if(fuelBanner == null)
+            return;
         if(flag)
             fuelBanner.Show();
         else

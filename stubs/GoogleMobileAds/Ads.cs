@@ -45,12 +45,13 @@ namespace GoogleMobileAds.Api {
 	}
 
 	public class InterstitialAd {
-		bool loaded;
+		bool loaded, destroyed;
 		public InterstitialAd(string adUnitId) { }
-		public void LoadAd(AdRequest request) { loaded = Ads.Load("interstitial"); }
+		// A destroyed interstitial loads nothing more.
+		public void LoadAd(AdRequest request) { loaded = !destroyed && Ads.Load("interstitial"); }
 		public bool IsLoaded() { return loaded; }
 		public void Show() { if (!loaded) return; loaded = false; Ads.Log("interstitial shown"); }
-		public void Destroy() { loaded = false; Ads.Log("interstitial destroyed"); }
+		public void Destroy() { loaded = false; destroyed = true; Ads.Log("interstitial destroyed"); }
 	}
 
 	public class RewardBasedVideoAd {
