@@ -46,6 +46,8 @@ public class JobTests {
 		Assert.Equal(0, Time.timeScale);
 		Assert.Equal(0, music.volume);
 		Assert.EndsWith("Pause", Find("FPS").GetComponent<Text>().text);
+		Game.SetState(GameState.Dialog);
+		Wait(0.1f);
 		Game.SetState(GameState.Action);
 		Wait(0.1f);
 		Assert.Equal(1, Time.timeScale);

@@ -19,7 +19,8 @@ public class PauseSound : MonoBehaviour {
 		
 			if(Game.state != GameState.Action)
 			{
-				previousVolume = audio.volume;
+				if(lastState == GameState.Action)
+					previousVolume = audio.volume;
 				audio.volume = 0;
 			}
 			else
