@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -247,6 +248,12 @@ public class JobTests {
 		Assert.True(PlayerController.instance.GetComponent<Health>().current <= 70);
 		Assert.True(Vector3.Distance(HoverNPC.npcs[0].transform.position, Car.position) < 20);
 		Assert.Empty(Engine.errors);
+		HoverNPC npc = HoverNPC.npcs[0];
+		typeof(HoverNPC).GetField("localVelocity", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(npc, Vector3.forward * 20);
+		MethodInfo steerable = typeof(HoverNPC).GetMethod("IsPointWithingSteeringRadius", BindingFlags.NonPublic | BindingFlags.Instance);
+		Vector3 at = npc.transform.position, ahead = npc.transform.forward;
+		Assert.False((bool)steerable.Invoke(npc, new object[] { at - ahead * 5 }));
+		Assert.True((bool)steerable.Invoke(npc, new object[] { at + ahead * 5 }));
 	}
 
 	[Fact]

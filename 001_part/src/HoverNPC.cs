@@ -321,7 +321,7 @@ public class HoverNPC : MonoBehaviour {
 	}
 
 	bool IsPointWithingSteeringRadius(Vector3 point) {
-		float dot = (Vector3.Dot(transform.forward, (point-transform.position).normalized)-1)/2;
+		float dot = (1-Vector3.Dot(transform.forward, (point-transform.position).normalized))/2;
 		if (Vector3.Distance(transform.position, point) < (localVelocity.z * 0.5f) * dot) {
 			return false;
 		}
