@@ -213,7 +213,7 @@ public class HoverNPC : MonoBehaviour {
 				destinationPoint = target.position;
 			}
 			if (dDist < shootDistance) {
-				Shoot(flightShootDistance);
+				Shoot(shootDistance);
 			}
 			// Within half the shoot distance the craft brakes and only turns to face the player.
 			if (dDist < shootDistance/2) {
