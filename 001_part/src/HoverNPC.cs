@@ -177,13 +177,14 @@ public class HoverNPC : MonoBehaviour {
 		dir.Normalize();
 
 		// The craft backs away for at least 1.5 s and keeps going until nothing is ahead within
-		// bodyLength. From 8 s on, Respawn is called.
+		// bodyLength. At 8 s it respawns instead and the escape ends.
 		while (!EnoughSpaceForward() || (Time.time - startTime < 1.5f)) {
 			rb.velocity = dir * 3f + Vector3.up * 0.1f;
 			transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(dir, Vector3.up), Time.deltaTime * 50);
 			Debug.DrawRay(transform.position, dir*2, Color.green);
 			if ((Time.time - startTime) >= 8f) {
 				Respawn();
+				break;
 			}
 			yield return null;
 		}
