@@ -171,6 +171,7 @@ public static class Scene {
 		var npcSpawner = Add<NPCSpawner>(spawner);
 		npcSpawner.npcObject = Prefab(Police("Police", Vector3.zero, explosion));
 		npcSpawner.unlockID = 1;
+		npcSpawner.playerMask = 1 << WorldLayer;
 		Add<Renderer>(spawner);
 
 		GameObject waypoints = Obj("Waypoints", null);

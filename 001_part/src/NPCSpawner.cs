@@ -21,7 +21,7 @@ public class NPCSpawner : MonoBehaviour {
 	}
 	
 	float checkTimer;
-	LayerMask playerMask;
+	public LayerMask playerMask;
 	
 	void Update()
 	{
