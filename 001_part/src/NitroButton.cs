@@ -31,4 +31,10 @@ public class NitroButton : MonoBehaviour, IPointerUpHandler, IPointerDownHandler
 		// Cleared on enable so a pointer-up missed while disabled cannot leave nitro held.
 		pressed = false;
 	}
+	
+	void OnDisable()
+	{
+		// Update stops while disabled, so the shared flag is let go here.
+		Inputs.touchNitro = false;
+	}
 }
