@@ -257,7 +257,7 @@ public class ObjectPool {
 		
 		if(randomize) 
 		{
-			int n = Random.Range(0, GetLastInactive());
+			int n = Random.Range(0, GetLastInactive() + 1);
 			GameObject swap = (GameObject)inactiveObjects[n];
 			inactiveObjects[n] = inactiveObjects[0];
 			inactiveObjects[0] = swap;
