@@ -332,7 +332,7 @@ public class Game : MonoBehaviour {
         _state = newState;
 
         // Broadcasts the new state to every active object; cost grows with scene size.
-        GameObject[] ar = FindObjectsOfType<GameObject>() as GameObject[];
+        GameObject[] ar = FindObjectsOfType<GameObject>();
 
         foreach(GameObject go in ar) {
             go.SendMessage("OnGameStateChanged", state, SendMessageOptions.DontRequireReceiver);

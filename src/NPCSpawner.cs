@@ -40,7 +40,7 @@ public class NPCSpawner : MonoBehaviour {
 			
 			if(spawned == null && canSpawn)
 			{
-				spawned = (GameObject)Instantiate(npcObject, transform.position, transform.rotation);
+				spawned = Instantiate(npcObject, transform.position, transform.rotation);
 			}
 		}
 		else

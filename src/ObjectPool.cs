@@ -62,7 +62,7 @@ public class ObjectPool {
 		inactiveObjects = new GameObject[max];
 		
 		for(int i = 0; i < max; i++) {
-			GameObject newObj = (GameObject)MonoBehaviour.Instantiate(obj, t.position, t.rotation);
+			GameObject newObj = MonoBehaviour.Instantiate(obj, t.position, t.rotation);
 			newObj.SetActive(false);
 			ArrayAddAt("inactive", newObj, i);
 			newObj.transform.parent = transformParent;
@@ -258,7 +258,7 @@ public class ObjectPool {
 		if(randomize) 
 		{
 			int n = Random.Range(0, GetLastInactive() + 1);
-			GameObject swap = (GameObject)inactiveObjects[n];
+			GameObject swap = inactiveObjects[n];
 			inactiveObjects[n] = inactiveObjects[0];
 			inactiveObjects[0] = swap;
 		}
@@ -345,7 +345,7 @@ public class ObjectPool {
 	private GameObject ArrayAddAt(string arrName, GameObject obj, int index)
 	{
 		GameObject rl = null;
-		GameObject[] tmpList = new GameObject[activeObjects.Length];
+		GameObject[] tmpList;
 		
 		if(arrName == "inactive") {
 			tmpList = inactiveObjects;
@@ -393,7 +393,7 @@ public class ObjectPool {
 	/// </summary>
 	private GameObject ArrayPop(string arrName)
 	{
-		GameObject[] tmpList = new GameObject[activeObjects.Length];
+		GameObject[] tmpList;
 		
 		if(arrName == "inactive") {
 			tmpList = inactiveObjects;
