@@ -30,9 +30,8 @@ public class LightAmbulance : MonoBehaviour
 		}
 		
 		cronometro += Time.deltaTime;
-		// rotOffset is in degrees; the factor is pi/180, so an offset of 90 shifts this light's
-		// flash by a quarter cycle.
-		newIntensity = Mathf.Sin(cronometro * rotSpeed + rotOffset * 0.017453292f) * maxIntensity;
+		// rotOffset is in degrees, so an offset of 90 shifts this light's flash by a quarter cycle.
+		newIntensity = Mathf.Sin(cronometro * rotSpeed + rotOffset * Mathf.Deg2Rad) * maxIntensity;
 		// The clamp drops the negative half of the sine, so the light stays dark for half of every
 		// cycle.
 		flare.brightness = Mathf.Clamp(newIntensity, 0, maxIntensity);
