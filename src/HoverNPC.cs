@@ -202,10 +202,10 @@ public class HoverNPC : MonoBehaviour {
 			return;
 		}
 
-		Vector3 index = destinationPoint;
-		index.y = transform.position.y;
+		Vector3 flatDestination = destinationPoint;
+		flatDestination.y = transform.position.y;
 
-		float dDist = Vector3.Distance(index, transform.position);
+		float dDist = Vector3.Distance(flatDestination, transform.position);
 		bool brake = false;
 		if (SeesPoint(target.position)) {
 			seenTarget = true;
@@ -223,7 +223,7 @@ public class HoverNPC : MonoBehaviour {
 		}
 		else {
 			HandleNav();
-			if (!(SeesPoint(index) && IsPointWithingSteeringRadius(index))) {
+			if (!(SeesPoint(flatDestination) && IsPointWithingSteeringRadius(flatDestination))) {
 				GetLandDestination();
 			}
 			// Near the current point, within turnRadius, the craft follows the agent instead.
@@ -373,8 +373,8 @@ public class HoverNPC : MonoBehaviour {
 
 		// The inverse of a rotation-only matrix turns world velocity into local axes, so
 		// localVelocity.z is forward speed.
-		Matrix4x4 localToWorldMatrix = Matrix4x4.TRS(Vector3.zero, transform.rotation, Vector3.one).inverse;
-        localVelocity = localToWorldMatrix.MultiplyVector(rb.velocity);
+		Matrix4x4 worldToLocalMatrix = Matrix4x4.TRS(Vector3.zero, transform.rotation, Vector3.one).inverse;
+        localVelocity = worldToLocalMatrix.MultiplyVector(rb.velocity);
 
 		controller.brake = 0;
 		if (flight) {
@@ -470,9 +470,9 @@ public class HoverNPC : MonoBehaviour {
 
 	float GetSteeringValue(Vector3 point, bool steerBackwards) {
 		Vector3 dir = transform.InverseTransformPoint(point);
-		float dot = Mathf.Sign(dir.x);
+		float side = Mathf.Sign(dir.x);
 		if (dir.z < 0) {
-			dot = -dot;
+			side = -side;
 		}
 		float angle = Vector2.Angle(new Vector2(dir.x, dir.z), steerBackwards ? -Vector2.up : Vector2.up);
 		Vector3 angularV = transform.InverseTransformDirection(rb.angularVelocity);
@@ -481,12 +481,12 @@ public class HoverNPC : MonoBehaviour {
 		float maxAngularV = 10;
 		float angleCompensation = Mathf.Clamp01(Mathf.Abs(angularV.y)/maxAngularV);
 
-		float turnAngle = dot * Mathf.Clamp01(angle / 10);
+		float steering = side * Mathf.Clamp01(angle / 10);
 		// Below 3° no steering is applied; full steering is reached at 10°.
 		if (angle <= 3) {
 			return 0;
 		}
-		return turnAngle;
+		return steering;
 	}
 
 	bool SeesPoint(Vector3 point) {
@@ -503,8 +503,8 @@ public class HoverNPC : MonoBehaviour {
 		direction.Normalize();
 		// A point ahead or beside gets forward throttle. A point behind gets reverse only within
 		// 2.5 × destinationRadius.
-		float angle = Vector3.Dot(Vector3.forward, direction);
-		if (angle >= 0) {
+		float dot = Vector3.Dot(Vector3.forward, direction);
+		if (dot >= 0) {
 			controller.throttle = maxTorque;
 		}
 		else if (useBackwardMovement && Vector3.Distance(transform.position, point) <= destinationRadius*2.5f) {
