@@ -38,15 +38,15 @@ public class Collectable : MonoBehaviour {
 			}
 
 			if (PlayerPrefs.HasKey("Collected")) {
-				string s = PlayerPrefs.GetString("Collected");
-				string[] si = s.Split(',');
-				int i;
-				collected = new int[si.Length];
+				string saved = PlayerPrefs.GetString("Collected");
+				string[] entries = saved.Split(',');
+				int value;
+				collected = new int[entries.Length];
 
-				for (int ii = 0; ii < si.Length; ii++) {
+				for (int i = 0; i < entries.Length; i++) {
 					// Entries that fail to parse stay 0, meaning not collected.
-					if (int.TryParse(si[ii], out i)) {
-						collected[ii] = i;
+					if (int.TryParse(entries[i], out value)) {
+						collected[i] = value;
 					}
 				}
 			}
@@ -63,19 +63,19 @@ public class Collectable : MonoBehaviour {
 		// Grows the list by one so this star's index always exists, even on first run with no
 		// save.
 		if (thisId >= collected.Length) {
-			int[] s = new int[collected.Length + 1];
+			int[] newCollected = new int[collected.Length + 1];
 
-			collected.CopyTo(s, 0);
+			collected.CopyTo(newCollected, 0);
 
-			s[s.Length - 1] = 0;
+			newCollected[newCollected.Length - 1] = 0;
 
-			collected = s;
+			collected = newCollected;
 		}
 
-		GameObject[] g = new GameObject[all.Length + 1];
-		all.CopyTo(g, 0);
-		g[g.Length - 1] = gameObject;
-		all = g;
+		GameObject[] newAll = new GameObject[all.Length + 1];
+		all.CopyTo(newAll, 0);
+		newAll[newAll.Length - 1] = gameObject;
+		all = newAll;
 
 		initialPos = transform.position;
 
@@ -98,15 +98,13 @@ public class Collectable : MonoBehaviour {
 	}
 
 	public static void Save() {
-		string[] s = new string[collected.Length];
+		string[] entries = new string[collected.Length];
 
-		for (int i = 0; i < s.Length; i++) {
-			s[i] = collected[i] + string.Empty;
+		for (int i = 0; i < entries.Length; i++) {
+			entries[i] = collected[i] + string.Empty;
 		}
 
-		string s2 = string.Join(",", s);
-
-		PlayerPrefs.SetString("Collected", s2);
+		PlayerPrefs.SetString("Collected", string.Join(",", entries));
 	}
 
 	public static void Reset() {
