@@ -332,9 +332,9 @@ public class Game : MonoBehaviour {
         _state = newState;
 
         // Broadcasts the new state to every active object; cost grows with scene size.
-        GameObject[] ar = FindObjectsOfType<GameObject>();
+        GameObject[] objects = FindObjectsOfType<GameObject>();
 
-        foreach(GameObject go in ar) {
+        foreach(GameObject go in objects) {
             go.SendMessage("OnGameStateChanged", state, SendMessageOptions.DontRequireReceiver);
         }
     }

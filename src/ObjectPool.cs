@@ -29,7 +29,7 @@ public class ObjectPool {
 		activeProtection = protect;
 		
 		int max = 0;
-		foreach(Transform tt in t)
+		foreach(Transform child in t)
 		{
 			max++;
 		}
@@ -38,10 +38,10 @@ public class ObjectPool {
 		inactiveObjects = new GameObject[max];
 		
 		int c = 0;
-		foreach(Transform tt in t)
+		foreach(Transform child in t)
 		{
-			tt.gameObject.SetActive(false);
-			ArrayAddAt("inactive", tt.gameObject, c);
+			child.gameObject.SetActive(false);
+			ArrayAddAt("inactive", child.gameObject, c);
 			c++;
 		}
 		
@@ -344,7 +344,7 @@ public class ObjectPool {
 	/// </summary>
 	private GameObject ArrayAddAt(string arrName, GameObject obj, int index)
 	{
-		GameObject rl = null;
+		GameObject removed = null;
 		GameObject[] tmpList;
 		
 		if(arrName == "inactive") {
@@ -356,7 +356,7 @@ public class ObjectPool {
 		
 		// Saved before the shift overwrites it.
 		if(tmpList[tmpList.Length - 1] != null)
-			rl = tmpList[tmpList.Length - 1];
+			removed = tmpList[tmpList.Length - 1];
 		
 		if(tmpList[index] != null) {
 			for(int i = 0; i < tmpList.Length; i++) {
@@ -378,7 +378,7 @@ public class ObjectPool {
 			activeObjects = tmpList;
 		}
 		
-		return rl;
+		return removed;
 	}
 	
 	public int GetCount()
@@ -411,7 +411,7 @@ public class ObjectPool {
 		}
 		
 		
-		GameObject rl = tmpList[0];
+		GameObject removed = tmpList[0];
 
 		for(int i = 0; i < tmpList.Length - 1; i++) {
 			if(tmpList[i] == null)
@@ -431,6 +431,6 @@ public class ObjectPool {
 			activeObjects = tmpList;
 		}
 	
-		return rl;
+		return removed;
 	}
 }
