@@ -23,8 +23,8 @@ public class Arrow : MonoBehaviour {
 			float diff = (Vector3.Distance (player.position, Checkpoint.current.transform.position) - 1);
 			// For example, 801 units away gives 400 / 800 = 0.5 and samples the gradient at 0.5.
 			// Within 401 units it samples 0.
-			float color = Mathf.Clamp01(400.0F / diff);
-			GetComponent<Renderer>().material.SetColor("_Color", arrowGradient.Evaluate(1 - color));
+			float nearness = Mathf.Clamp01(400.0F / diff);
+			GetComponent<Renderer>().material.SetColor("_Color", arrowGradient.Evaluate(1 - nearness));
 		
 		} else {
 			// The player is looked up by tag until found, then cached.

@@ -16,14 +16,14 @@ public class Inputs : MonoBehaviour {
     static Vector3 calibration = Vector3.zero;
 
     void Update() {
-        var t = Input.GetAxis("Vertical");
+        var keyThrottle = Input.GetAxis("Vertical");
 
         // Keyboard throttle is ignored while the car is in flight; touch throttle still applies.
         if(PlayerController.instance.flight) {
-            t = 0;
+            keyThrottle = 0;
         }
 
-        throttle = t + touchThrottle;
+        throttle = keyThrottle + touchThrottle;
 
         Vector2 acce = Vector2.zero;
 
